@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WebDAO.asmx.cs" Class="WSWebDAO.WebServiceDAO" %>
