@@ -8,6 +8,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Data.SqlClient;
 using System.ComponentModel;
+using System.Configuration;
 using System.Web.Services;
 using System.Data.OracleClient ;
 using WSWebDAO.Properties;
@@ -23,9 +24,9 @@ namespace WSWebDAO
     public class WebServiceDAO : System.Web.Services.WebService
     {
         static private string strDataSource = "ORADB";
-        static private string strUserID = "<db-user>";
-        static private string strPassword = "<db-password>";
-        static OracleConnection oraConn = new OracleConnection(string.Format("Data Source={0};Persist Security Info=True;User ID={1};Password={2};Unicode=True", strDataSource, strUserID, strPassword));
+        static private string strUserID = ConfigurationManager.AppSettings["UserID"];
+        static private string strPassword = ConfigurationManager.AppSettings["Password"];
+        OracleConnection oraConn = new OracleConnection(string.Format("Data Source={0};Persist Security Info=True;User ID={1};Password={2};Unicode=True", strDataSource, strUserID, strPassword));
 
         [WebMethod]
         public DataTable GetRecodeSet(string strSQL)
@@ -87,8 +88,10 @@ namespace WSWebDAO
             {
                 iReturnValue = oe.Code;
             }
-
-            oraConn.Close();
+            finally
+            {
+                oraConn.Close();
+            }
 
             return iReturnValue;
         }
@@ -112,8 +115,10 @@ namespace WSWebDAO
             {
                 iResult = oe.Code;
             }
-            
-            oraConn.Close();
+            finally
+            {
+                oraConn.Close();
+            }
 
             return iResult;
 
@@ -141,8 +146,10 @@ namespace WSWebDAO
             {
                 iResult = oe.Code;
             }
-
-            oraConn.Close();
+            finally
+            {
+                oraConn.Close();
+            }
 
             return iResult;
 

@@ -1,4 +1,7 @@
+using System;
 using System.Data;
+using System.Linq;
+using System.Threading.Tasks;
 using WSWebDAO;
 using Xunit;
 
@@ -15,6 +18,9 @@ public class WebServiceDAOTests
         DataTable rows = dao.GetRecodeSet("SELECT ID, NAME FROM T_ROWS");
         Assert.Equal(1, rows.Rows.Count);
         Assert.Equal("ab", rows.Rows[0]["NAME"]);
+
+        Task<int>[] requests = Enumerable.Range(0, 4).Select(i => Task.Run(() => new WebServiceDAO().ExecuteNonQuery("SELECT SLEEP(0.2) FROM DUAL"))).ToArray();
+        Assert.All(requests, request => Assert.Equal(0, request.Result));
     }
 
     [Fact]
@@ -42,6 +48,7 @@ public class WebServiceDAOTests
     [Fact]
     public void ErrorsGiveTheirCode()
     {
+        Assert.Throws<IndexOutOfRangeException>(() => dao.ExecuteStoredProcedure("P_MISSING", new[] { "A" }, new string[0]));
         DataTable error = dao.GetRecodeSet("SELECT * FROM T_MISSING");
         Assert.Equal(1146, error.Rows[0]["CODE"]);
         Assert.Contains("T_MISSING", (string)error.Rows[0]["MESSAGE"]);
