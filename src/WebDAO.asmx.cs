@@ -134,8 +134,7 @@ namespace WSWebDAO
                 oraConn.Open();
                 OracleString IDBlob;
                 OracleCommand ocdCommand = new OracleCommand(strSQL, oraConn);
-                OracleParameter opaBlobParameter = new OracleParameter();
-                opaBlobParameter = ocdCommand.Parameters.Add(strParameter, OracleType.LongRaw);
+                OracleParameter opaBlobParameter = ocdCommand.Parameters.Add(strParameter, OracleType.LongRaw);
                 opaBlobParameter.Direction = ParameterDirection.Input;
                 opaBlobParameter.Value = arbBlobValue;
 
